@@ -290,7 +290,9 @@ public class JsonObj {
 		if (GetCurrentToken().type == Token.Type.OBJECT_START) {
 			NextToken();
 			
-			Expressions();
+			if (GetCurrentToken().type != Token.Type.OBJECT_END) {
+				Expressions();
+			}
 		} 
 		
 		if (GetCurrentToken().type == Token.Type.OBJECT_END) {

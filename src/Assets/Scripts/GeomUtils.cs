@@ -237,7 +237,7 @@ public class GeomUtils
      */
     public static double GetResolution(double lat, int zoom)
     {
-        double meters = RAW_HORIZONTAL_SIZE * Math.Cos(lat) / Math.Pow(2, zoom);
+        double meters = RAW_HORIZONTAL_SIZE * Math.Cos(lat * DEG2RAD) / Math.Pow(2, zoom);
         return meters;
     }
 
