@@ -212,7 +212,7 @@ public class MapSceneHost
         Camera camera = Camera.main;
         s.AppendLine("Camera: " + camera.gameObject.name + " at " + camera.transform.position + ", rotation " + camera.transform.rotation);
         s.AppendLine("Player: " + (player.gameObject.activeSelf ? "shown" : "hidden") + " at " + player.transform.position +
-                     ", heading " + player.transform.rotation.eulerAngles.y.ToString("F0", CultureInfo.InvariantCulture));
+                     ", heading " + Math.Round(player.transform.rotation.eulerAngles.y) % 360);
         for (int i = 0; i < scenes.Count; i++)
         {
             SceneObjectBehaviour scene = scenes[i];

@@ -183,8 +183,8 @@ public class MainCameraController : MonoBehaviour {
 		}
 		//Move the camera to the target location
 		if (moveTime > 0) {
-			transform.position = Vector3.Lerp(from, to, (0.5f-moveTime)/ 0.5f);
 			moveTime -= Time.deltaTime;
+			transform.position = Vector3.Lerp(from, to, (0.5f-moveTime)/ 0.5f);
 		}
 	}
 
