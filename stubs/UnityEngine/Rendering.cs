@@ -62,7 +62,6 @@ namespace UnityEngine
     {
         public bool useWorldSpace = true;
         public Material material;
-        public float startWidth, endWidth;
         private Vector3[] positions = new Vector3[0];
 
         public int positionCount => positions.Length;
@@ -73,10 +72,6 @@ namespace UnityEngine
 
         public Vector3 GetPosition(int index) => positions[index];
 
-        public void SetWidth(float start, float end)
-        {
-            startWidth = start;
-            endWidth = end;
-        }
+        public void SetWidth(float start, float end) { }
     }
 }
