@@ -11,7 +11,7 @@ using UnityEngine.SceneManagement;
 // The host's part: the map scene as the Unity scene holds it, its frames, and the devices fed by typed commands.
 public class MapSceneHost
 {
-    public const float FrameTime = 0.05f;
+    private const float FrameTime = 0.05f;
     private const int GestureFrames = 5;
 
     private static readonly (int module, int scene, string name, double lon, double lat)[] Scenes =
@@ -125,7 +125,7 @@ public class MapSceneHost
         return child;
     }
 
-    public void Frames(int count)
+    private void Frames(int count)
     {
         for (int i = 0; i < count; i++) Host.Frame(FrameTime);
     }
