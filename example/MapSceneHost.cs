@@ -13,6 +13,8 @@ public class MapSceneHost
 {
     private const float FrameTime = 0.05f;
     private const int GestureFrames = 5;
+    public const string Usage = "Commands: flag NAME true|false, gps LON LAT, heading DEG, tap X Y, drag X0 Y0 X1 Y1, " +
+                                "drag2 AX AY BX BY DAX DAY DBX DBY, press LABEL, wait SECONDS";
 
     private static readonly (int module, int scene, string name, double lon, double lat)[] Scenes =
     {
@@ -180,8 +182,7 @@ public class MapSceneHost
                 Frames((int)Math.Round(n[0] / FrameTime));
                 break;
             default:
-                return "Commands: flag NAME true|false, gps LON LAT, heading DEG, tap X Y, drag X0 Y0 X1 Y1, " +
-                       "drag2 AX AY BX BY DAX DAY DBX DBY, press LABEL, wait SECONDS";
+                return Usage;
         }
         return Show();
     }

@@ -49,19 +49,14 @@ namespace UnityEngine
         // Calls the named message on the behaviour, public or not; an exception is logged and the frame goes on.
         internal static void Send(MonoBehaviour b, string message, params object[] args)
         {
-            for (Type t = b.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            MethodInfo m = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            try
             {
-                MethodInfo m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (m == null) continue;
-                try
-                {
-                    m.Invoke(b, args);
-                }
-                catch (TargetInvocationException e)
-                {
-                    Debug.log.Add("Exception: " + e.InnerException);
-                }
-                return;
+                m?.Invoke(b, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.log.Add("Exception: " + e.InnerException);
             }
         }
     }
