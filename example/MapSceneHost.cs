@@ -149,6 +149,7 @@ public class MapSceneHost
         string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return null;
         float[] n = words.Skip(1).Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
+        if (!n.All(float.IsFinite)) n = Array.Empty<float>();
         switch (words[0])
         {
             case "flag" when words.Length == 3:
