@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -20,6 +21,7 @@ public class DataTests
     [Fact]
     public void JsonRoundTrips()
     {
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE"); // a comma for the decimal point
         var root = JsonObj.Parse("""{"meta": {}, "f": [{"c": [1.5, -2]}]}""");
         var c = root["f"].list.Single()["c"].list;
         Assert.Equal((1.5f, -2.0), (c[0].f, c[1].n));
@@ -27,10 +29,13 @@ public class DataTests
         var built = new JsonObj(JsonObj.JsonType.OBJECT);
         built.SetProperty("name", "Fort Santiago");
         built.SetProperty("h", 12.5f);
+        built.SetProperty("url", "http://x.ph/a,b:{c}[d] \"e\"");
         root["f"].AddToList(built);
         JsonObj back = JsonObj.Parse(root.Print())["f"].list[1];
         Assert.Equal("Fort Santiago", back["name"].str);
         Assert.Equal(12.5f, back["h"].f);
+        Assert.Equal("http://x.ph/a,b:{c}[d] \"e\"", back["url"].str);
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
     }
 
     [Fact]
@@ -121,6 +126,7 @@ public class DataTests
     [Fact]
     public void RoadBehaviourLineOrStrip()
     {
+        var straight = new List<Vector3> { new(0, 0, 0), new(10, 0, 0), new(20, 0, 0) };
         var pts = new List<Vector3> { new(0, 0, 0), new(10, 0, 0), new(20, 0, 10) };
         var line = new GameObject("road").AddComponent<RoadBehaviour>();
         line.CreateRoad(pts);
@@ -128,18 +134,21 @@ public class DataTests
         Assert.False(lr.useWorldSpace);
         Assert.Equal(pts, Enumerable.Range(0, lr.positionCount).Select(lr.GetPosition));
 
-        var strip = new GameObject("road").AddComponent<RoadBehaviour>();
-        strip.CreateRoad(pts, null, false);
-        var mesh = strip.GetComponent<MeshFilter>().mesh;
-        var v = mesh.vertices;
-        Assert.Equal((6, 12), (v.Length, mesh.triangles.Length));
-        Assert.All(mesh.triangles, i => Assert.InRange(i, 0, 5));
-        for (int i = 0; i < 3; i++)
+        foreach (var p in new[] { pts, straight })
         {
-            // pairs straddle the line, 0.5 off it
-            int s = Math.Min(i, 1);
-            Assert.Equal(0f, Vector3.Distance(v[2 * i] + v[2 * i + 1], 2 * pts[i]), 3);
-            Assert.Equal(0.5f, Math.Abs(Vector3.Cross((pts[s + 1] - pts[s]).normalized, v[2 * i] - pts[s]).y), 3);
+            var strip = new GameObject("road").AddComponent<RoadBehaviour>();
+            strip.CreateRoad(p, null, false);
+            var mesh = strip.GetComponent<MeshFilter>().mesh;
+            var v = mesh.vertices;
+            Assert.Equal((6, 12), (v.Length, mesh.triangles.Length));
+            Assert.All(mesh.triangles, i => Assert.InRange(i, 0, 5));
+            for (int i = 0; i < 3; i++)
+            {
+                // pairs straddle the line, 0.5 off it
+                int s = Math.Min(i, 1);
+                Assert.Equal(0f, Vector3.Distance(v[2 * i] + v[2 * i + 1], 2 * p[i]), 3);
+                Assert.Equal(0.5f, Math.Abs(Vector3.Cross((p[s + 1] - p[s]).normalized, v[2 * i] - p[s]).y), 3);
+            }
         }
     }
 

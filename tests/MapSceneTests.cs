@@ -71,6 +71,8 @@ public class MapSceneTests
     public void ModuleCompleteThenPreEndingLoadsTheEnding()
     {
         var host = Launch(AllModules.Concat(AllMessages.Take(2)).ToArray());
+        host.Run("gps 120.9750 14.5893"); // no scene left to play
+        Assert.True(host.player.gameObject.activeSelf);
         Assert.StartsWith("Congratulations! You have collected a map piece", Overlay(host));
         host.Run("press Continue");
         Assert.True(host.gameState.GetFlag("Global%Module3EndMessage"));
@@ -161,6 +163,11 @@ public class MapSceneTests
         Assert.Equal("Top view", Label(host, ButtonCanvasGroup.STATIC, 1));
         host.Run("drag 300 900 500 900");
         Assert.Equal("Reset heading", Label(host, ButtonCanvasGroup.STATIC, 2));
+        Assert.InRange(host.player.transform.rotation.eulerAngles.y, 340, 358);
+        Input.touches = new[] { new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(40, 0) } }; // no time since the last
+        Host.Frame(0.05f);
+        Input.touches = new Touch[0];
+        Host.Frame(0.05f);
         Assert.InRange(host.player.transform.rotation.eulerAngles.y, 340, 358);
         host.Run("press Reset heading");
         host.Run("wait 1");
@@ -276,11 +283,24 @@ public class MapSceneTests
             Assert.Equal(cameraHeading, marker.transform.rotation.eulerAngles.y, 1);
     }
 
+    // A UI click, as the event system makes it in its update after the map's.
+    private class ClickBehaviour : MonoBehaviour
+    {
+        public string label;
+
+        private void Update()
+        {
+            GameObject.Find("ButtonCanvas").GetComponent<ButtonCanvasBehaviour>().Press(label);
+            label = null;
+        }
+    }
+
     [Fact]
     public void OptionsCloses_AndReplaysTheEndingOnceTheGameHasEnded()
     {
         var host = Launch();
-        host.Run("press Options");
+        new GameObject("Click").AddComponent<ClickBehaviour>().label = "Options";
+        host.Run("wait 0.1");
         Assert.Equal(new[] { "Close" }, host.buttonCanvas.overlayButtons);
         host.Run("press Close");
         Assert.False(host.buttonCanvas.overlayShowing);

@@ -26,6 +26,7 @@ public class ButtonCanvasBehaviour : MonoBehaviour
 	private Text[,] buttonTexts = { { new Text(), new Text(), new Text() }, { new Text(), new Text(), new Text() } };
 	private string[,] buttonNames = new string[2, 3];
 	private OverlayButtonDelegate overlayDelegate = null;
+	private string clickedButton = null;
 
 	private static readonly string CREDITS_MESSAGE = "Credits\n\nThank you for playing!";
 
@@ -120,7 +121,7 @@ public class ButtonCanvasBehaviour : MonoBehaviour
 			{
 				if(label != null && GetButtonLabel(group, i) == label)
 				{
-					pressedButton = buttonNames[(int)group, i];
+					clickedButton = buttonNames[(int)group, i];
 					return true;
 				}
 			}
@@ -131,6 +132,7 @@ public class ButtonCanvasBehaviour : MonoBehaviour
 
 	private void LateUpdate()
 	{
-		pressedButton = null;
+		pressedButton = clickedButton;
+		clickedButton = null;
 	}
 }

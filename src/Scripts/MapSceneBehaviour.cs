@@ -591,7 +591,7 @@ public class MapSceneBehaviour : SceneBehaviour
 			}
 			else
 			{
-				buttonCanvas.SetStatus(ButtonCanvasStatusType.PROGRESS, "Next destination: " + nearestMarker.displayName);
+				buttonCanvas.SetStatus(ButtonCanvasStatusType.PROGRESS, nearestMarker == null ? null : "Next destination: " + nearestMarker.displayName);
 			}
 		}
 		else

@@ -87,11 +87,11 @@ public class JsonObj {
 	}
 	
 	public void SetProperty(string key, double value) {
-		this.SetProperty(key, value.ToString());
+		this.SetProperty(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 	}
 	
 	public void SetProperty(string key, float value) {
-		this.SetProperty(key, value.ToString());
+		this.SetProperty(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 	}
 	
 	public void SetProperty(string key, bool value) {
@@ -119,15 +119,15 @@ public class JsonObj {
 	}
 	
 	public int GetValueAsInt() {
-		return System.Convert.ToInt32(value);
+		return System.Convert.ToInt32(value, System.Globalization.CultureInfo.InvariantCulture);
 	}
 	
 	public float GetValueAsFloat() {
-		return System.Convert.ToSingle(value);
+		return System.Convert.ToSingle(value, System.Globalization.CultureInfo.InvariantCulture);
 	}
 	
 	public double GetValueAsDouble() {
-		return System.Convert.ToDouble(value);
+		return System.Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture);
 	}
 	
 	public bool GetValueAsBoolean() {
@@ -162,7 +162,7 @@ public class JsonObj {
 	
 	public string Print() {
 		if (type == JsonType.VALUE) {
-			return "\"" + value + "\"";
+			return "\"" + (value ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
 		} else {
 			StringBuilder builder = new StringBuilder();
 			if (type == JsonType.ARRAY) {
@@ -209,7 +209,12 @@ public class JsonObj {
 		
 		while(c < jsonString.Length) {
 			char current = jsonString[c];
-			if (current == '{') {
+			if (inString && current == '\\' && c + 1 < jsonString.Length) {
+				c += 1;
+				currentValue.Append(jsonString[c] == 'n' ? '\n' : jsonString[c] == 't' ? '\t' : jsonString[c] == 'r' ? '\r' : jsonString[c]);
+			} else if (inString && current != '"') {
+				currentValue.Append(current);
+			} else if (current == '{') {
 				tokens.Add(new Token(Token.Type.OBJECT_START, "{"));
 			} else if (current == '}') {
 				if (currentValue.Length > 0) {

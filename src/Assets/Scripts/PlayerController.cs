@@ -106,7 +106,7 @@ public class PlayerController : MonoBehaviour
             {
                 acceptTouch = true;
             }
-            else if (touch.phase == TouchPhase.Moved && acceptTouch)
+            else if (touch.phase == TouchPhase.Moved && acceptTouch && touch.deltaTime > 0)
             {
                 rotationOffset -= touch.deltaPosition.x * Time.deltaTime / touch.deltaTime / 25;
             }

@@ -86,6 +86,10 @@ public class RoadBehaviour : MonoBehaviour
                 Vector3 dir;
 
                 Vector3 avgDir = (prevDir + nextDir).normalized;
+                if (avgDir.magnitude == 0)
+                {
+                    avgDir = new Vector3(-nextDir.z, 0, nextDir.x);
+                }
                 Vector3 cross = Vector3.Cross(prevDir, nextDir);
                 if (cross.y > 0)
                 {
