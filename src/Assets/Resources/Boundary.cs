@@ -40,7 +40,7 @@ public class Boundary {
 		JsonObj coordinates = geometries.list[0]["coordinates"];
 		List<JsonObj> points = coordinates.list;
 		
-		bool firstTime = false;
+		bool hasBounds = false;
 		double minX = 0; double minZ = 0; double maxX = 0; double maxZ = 0;
 
 		for (int i = 0; i < points.Count; i++) {
@@ -49,8 +49,8 @@ public class Boundary {
 			mercator = mercator / resolution;
 			vertices.Add(new Vector2 ((float) mercator.x, (float) mercator.y));
 			//Find the midpoint of the boundary
-			if (!firstTime) {
-				firstTime = true;
+			if (!hasBounds) {
+				hasBounds = true;
 				minX = maxX = mercator.x; minZ = maxZ = mercator.y;
 			} else {
 				if (mercator.x < minX) {

@@ -57,7 +57,7 @@ public class Building {
 				//compute the zCenter, xCenter
 				
 				double minX = 0, minY = 0, maxX = 0, maxY = 0;
-				bool firstTime = false;
+				bool hasBounds = false;
 				
 				
 				for (int j = 0; j < shapesList.Count; j++) {
@@ -70,8 +70,8 @@ public class Building {
 							mercator = mercator / resolution;
 							
 							
-							if (!firstTime) {
-								firstTime = true;
+							if (!hasBounds) {
+								hasBounds = true;
 								minX = maxX = mercator.x;
 								minY = maxY = mercator.y;
 							} else {

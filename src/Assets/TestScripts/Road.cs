@@ -46,7 +46,7 @@ public class Road
             if (type == "LineString")
             {
                 List<JsonObj> verticesJson = geoJson["coordinates"].list;
-                bool isFirst = false;
+                bool hasBounds = false;
                 float minX = 0, maxX = 0, minZ = 0, maxZ = 0;
                 for (int i = 0; i < verticesJson.Count; i++)
                 {
@@ -59,16 +59,16 @@ public class Road
                     Vector3 v = new Vector3((float)pos.x, 0, (float)pos.y);
                     vertices.Add(v);
 
-                    if (isFirst)
+                    if (hasBounds)
                     {
-                        minX = (float)Math.Min(minX, v.x);
-                        maxX = (float)Math.Max(maxX, v.x);
-                        minZ = (float)Math.Min(minZ, v.z);
-                        maxZ = (float)Math.Max(maxZ, v.z);
+                        minX = Math.Min(minX, v.x);
+                        maxX = Math.Max(maxX, v.x);
+                        minZ = Math.Min(minZ, v.z);
+                        maxZ = Math.Max(maxZ, v.z);
                     }
                     else
                     {
-                        isFirst = true;
+                        hasBounds = true;
                         minX = maxX = v.x;
                         minZ = maxZ = v.z;
                     }
