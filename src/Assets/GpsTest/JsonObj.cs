@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class JsonObj {
-	private System.Collections.Generic.Dictionary<string, JsonObj> dictionary;
+	private Dictionary<string, JsonObj> dictionary;
 	private List<JsonObj> objectList;
 	
 	private string value;
@@ -245,8 +245,7 @@ public class JsonObj {
 			}else if (current == ':') {
 				tokens.Add(new Token(Token.Type.COLON, ":"));
 			} else {
-				int ascii = (int)current;
-				if (inString || !(current == ' ' || ascii == 10 || ascii == 13 || ascii == 9)) {
+				if (inString || !(current == ' ' || current == '\n' || current == '\r' || current == '\t')) {
 					currentValue.Append(current);
 				}
 			}
@@ -375,10 +374,10 @@ public class JsonObj {
 		stack.Peek().AddToList(element);
 		stack.Push(element);
 		Val();
-		Element_List();
+		ElementList();
 	}
 	
-	private static void Element_List() {
+	private static void ElementList() {
 		// element-list ::= , VALUE_TYPE | epsilon 
 		if (GetCurrentToken().type == Token.Type.COMMA) {
 			NextToken();
