@@ -245,7 +245,7 @@ public class JsonObj {
 			}else if (current == ':') {
 				tokens.Add(new Token(Token.Type.COLON, ":"));
 			} else {
-				if (inString || !(current == ' ' || current == '\n' || current == '\r' || current == '\t')) {
+				if (!(current == ' ' || current == '\n' || current == '\r' || current == '\t')) {
 					currentValue.Append(current);
 				}
 			}
